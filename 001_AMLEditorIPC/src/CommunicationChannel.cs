@@ -27,6 +27,8 @@ namespace AML.Editor.IPC
 		readonly StreamWriter ssw;
 		StreamWriter csw;
 		bool serverMode;
+		// WaitForPipeDrain exists on Windows only; elsewhere a flushed line has already gone out.
+		static readonly bool canDrain = Environment.OSVersion.Platform == PlatformID.Win32NT;
 		readonly CommandResponseDelegate responseCallback;
 
 		internal void SendResponse(ResponseMessage response)
@@ -96,7 +98,7 @@ namespace AML.Editor.IPC
 			try
 			{
 				pipeClient = new Process();
-				pipeClient.StartInfo.FileName = editorPath;
+				pipeClient.StartInfo.FileName = Environment.GetEnvironmentVariable("AML_EDITOR_PATH") ?? editorPath;
 				pipeClient.StartInfo.Arguments = startArgs;
 				pipeClient.StartInfo.UseShellExecute = false;
 				pipeClient.Start();
@@ -119,7 +121,7 @@ namespace AML.Editor.IPC
 			// The editor side skips every line until one starting with SYNC, so this must be the
 			// first line written.
 			ssw.WriteLine("SYNC");
-			outGoingServerPipe.WaitForPipeDrain();
+			if (canDrain) outGoingServerPipe.WaitForPipeDrain();
 			var thread = new Thread(() =>
 			{
 				using (var sr = new StreamReader(inComingServerPipe))
@@ -127,7 +129,8 @@ namespace AML.Editor.IPC
 					while (IsConnected && inComingServerPipe.IsConnected)
 					{
 						string temp = sr.ReadLine();
-						if (temp != null)
+						// End of stream: the editor has gone.
+						if (temp == null) break;
 						{
 							ResponseMessage rm = ResponseMessage.Create(temp);
 							responseCallback?.Invoke(rm);
@@ -210,7 +213,7 @@ namespace AML.Editor.IPC
 				try
 				{
 					ssw.WriteLine(msg);
-					outGoingServerPipe.WaitForPipeDrain();
+					if (canDrain) outGoingServerPipe.WaitForPipeDrain();
 					return true;
 				}
 				catch (Exception e)
@@ -223,7 +226,7 @@ namespace AML.Editor.IPC
 			try
 			{
 				csw.WriteLine(msg);
-				clientOut.WaitForPipeDrain();
+				if (canDrain) clientOut.WaitForPipeDrain();
 			}
 			catch (Exception)
 			{
@@ -277,7 +280,9 @@ namespace AML.Editor.IPC
 					while (IsConnected && clientIn.IsConnected)
 					{
 						temp = sr.ReadLine();
-						if (temp != null) sendCallback?.Invoke(SendMessage.Create(temp));
+						// End of stream: the host has closed the channel.
+						if (temp == null) break;
+						sendCallback?.Invoke(SendMessage.Create(temp));
 					}
 
 					IsConnected = false;

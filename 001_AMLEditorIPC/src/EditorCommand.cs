@@ -17,10 +17,10 @@ namespace AML.Editor.IPC
 
 	public class EditorCommand
 	{
-		public EditorCommand(EditorComandEnum commandType, string argument)
+		public EditorCommand(EditorComandEnum commandType, string arguments)
 		{
 			CommandType = commandType;
-			Arguments = argument;
+			Arguments = arguments;
 		}
 
 		public EditorComandEnum CommandType { get; }

@@ -9,8 +9,11 @@ namespace AML.Editor.IPC
 	/// </summary>
 	public class ResponseMessage
 	{
+		[JsonProperty]
 		public EditorCommand Command { get; internal set; }
+		[JsonProperty]
 		public bool Success { get; internal set; }
+		[JsonProperty]
 		public string ErrorMessage { get; internal set; }
 		public override string ToString()
 		{
