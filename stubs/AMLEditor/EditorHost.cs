@@ -1,8 +1,10 @@
-// Stand-in for the editor program (the host program, not rebuilt): the document it has open and
-// the answers it gives to the commands of 001's channel.
+// Stand-in for the editor program (the host program, not rebuilt): the host of 005's API for
+// plug-ins, the document it has open and the answers it gives to the commands of 001's channel.
 using System;
 using System.Linq;
 using System.Xml.Linq;
+using AML.Editor.API;
+using AML.Editor.API.Commanding;
 using AML.Editor.IPC;
 
 namespace AMLEditor
@@ -12,17 +14,56 @@ namespace AMLEditor
         XDocument document;
         string openError;
 
+        public AML.Editor.API.AMLEditor Editor { get; }
+
+        public EditorHost()
+        {
+            Editor = new AML.Editor.API.AMLEditor();
+            var section = Editor.Settings.AddSection("AMLEditor");
+            section.AddSetting("Program", Environment.ProcessPath);
+            section.AddSetting("WorkingDirectory", Environment.CurrentDirectory);
+            AML.Editor.API.AMLEditor.CommandInvocation += OnCommandInvocation;
+            Editor.ActiveDocumentChanged += (s, e) => Console.WriteLine("ActiveDocumentChanged: " + e.ActiveDocument?.FilePath);
+            Editor.CommandExecuted += (s, e) => Console.WriteLine("CommandExecuted: " + e.Comand + " " + e.CommandArgument);
+        }
+
         public void Open(string filePath)
         {
-            try
+            Editor.OpenAMLDocument(filePath);
+        }
+
+        void OnCommandInvocation(object sender, CommandExecutionEventArgs e)
+        {
+            // The event is static: only the editor the request was raised on carries it out.
+            if (sender != Editor || !(e is AMLEditorCommandExecutedEventArgs request)) return;
+            if (Editor.CancelExecution(new AMLEditorCommandExecutingEventArgs(request.Comand, request.CommandArgument, Editor.ActiveDocument)))
             {
-                document = XDocument.Load(filePath);
-                openError = null;
+                openError = request.Comand + " was cancelled";
+                return;
             }
-            catch (Exception e)
+            AMLDocument opened = null;
+            if (request.Comand == AMLEditorComandType.OpenDocument)
             {
-                openError = e.Message;
+                string filePath = (string)request.CommandArgument;
+                try
+                {
+                    document = XDocument.Load(filePath);
+                }
+                catch (Exception ex)
+                {
+                    openError = ex.Message;
+                    return;
+                }
+                opened = new AMLDocument(filePath);
             }
+            else
+            {
+                document = null;
+            }
+            openError = null;
+            Editor.ActiveDocument = opened;
+            request.Document = opened;
+            Editor.EndExecution(request);
         }
 
         public ResponseMessage Answer(EditorCommand command)

@@ -12,11 +12,13 @@ namespace AMLEditor
         {
             var host = new EditorHost();
             int id = Array.FindIndex(args, CommunicationChannel.IsConnectionString);
-            if (id > 0) host.Open(args[id - 1]);
+            // The file comes before the connection id, or alone when the stand-in is started by hand.
+            int file = id < 0 ? 0 : id - 1;
+            if (file >= 0 && file < args.Length) host.Open(args[file]);
             if (id < 0 || id + 2 >= args.Length)
             {
                 Console.WriteLine("AMLEditor stand-in: no connection id with a name and pipe handles given.");
-                return 1;
+                return 0;
             }
             var done = new ManualResetEventSlim();
             var channel = new CommunicationChannel(args[id + 1]);
