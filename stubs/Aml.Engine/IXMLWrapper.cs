@@ -1,0 +1,17 @@
+// Stand-in for the maker's engine library (AML.Engine), which may not be fetched: the XML wrapper
+// interface that 004's PLCopen wrappers extend.
+using System.Xml.Linq;
+
+namespace Aml.Engine.XML
+{
+    /// <summary>
+    /// A wrapper around an XML element.
+    /// </summary>
+    public interface IXMLWrapper
+    {
+        /// <summary>
+        /// Gets the wrapped element.
+        /// </summary>
+        XElement Node { get; }
+    }
+}
