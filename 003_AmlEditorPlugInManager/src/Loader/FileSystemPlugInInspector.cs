@@ -109,6 +109,32 @@ namespace Aml.Editor.PlugInManager.Loader
 
         public static string VersionFromAssembly(Assembly assembly) => assembly.GetName().Version.ToString();
 
+        /// <summary>
+        /// Copies the plug-in's folder from the source into the download folder (a plug-in lying in
+        /// the source folder itself gets a folder named after its assembly) and points the plug-in there.
+        /// </summary>
+        public static bool CopyAssembliesForPlugIn(string sourceLocation, ViewModels.PluginViewModel plugin, string downloadFolder, out object report)
+        {
+            report = null;
+            try
+            {
+                string sourceFolder = Uri.TryCreate(sourceLocation, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : sourceLocation;
+                string pluginFolder = Path.GetDirectoryName(Path.GetFullPath(plugin.FilePath));
+                bool ownFolder = !PathEquals(pluginFolder, sourceFolder);
+                string target = Path.Combine(downloadFolder,
+                    ownFolder ? new DirectoryInfo(pluginFolder).Name : Path.GetFileNameWithoutExtension(plugin.FilePath));
+                DirectoryCopy(pluginFolder, target, ownFolder);
+                plugin.DownloadFolder = plugin.DirPath = target;
+                plugin.FilePath = Path.Combine(target, Path.GetFileName(plugin.FilePath));
+                return true;
+            }
+            catch (Exception e)
+            {
+                report = e.Message;
+                return false;
+            }
+        }
+
         internal static void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
             DirectoryInfo dir = new DirectoryInfo(sourceDirName);

@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using Aml.Editor.PlugIn;
 using Aml.Editor.PlugInManager.Loader;
 using FileSystemPlugInInspector = Aml.Editor.PlugInManager.Loader.FileSystemPlugInInspector;
 

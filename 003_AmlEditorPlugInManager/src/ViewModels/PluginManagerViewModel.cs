@@ -12,7 +12,6 @@ using Aml.Editor.Plugin.Contracts;
 using Aml.Editor.PlugInManager.Helper;
 using Aml.Editor.PlugInManager.Loader;
 using Aml.Editor.PlugInManager.Views;
-using Aml.Toolkit.ViewModel.Commands;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using System.Diagnostics.CodeAnalysis;
