@@ -31,22 +31,22 @@ namespace SFCView
    /// </summary>
    public class SFCDiagram : Control
    {
-      const int Margin = 20, QualifierWidth = 24;
+      const int Gap = 20, QualifierWidth = 24;
 
       public SFCDiagram(Pou pou)
       {
          Pou = pou;
          BackColor = Color.White;
          DoubleBuffered = true;
-         Size = new Size(pou.Sfc.Select(e => e.X + e.Width + 200).DefaultIfEmpty(0).Max() + Margin,
-            pou.Sfc.Select(e => e.Y + e.Height).DefaultIfEmpty(0).Max() + 2 * Margin);
+         Size = new Size(pou.Sfc.Select(e => e.X + e.Width + 200).DefaultIfEmpty(0).Max() + Gap,
+            pou.Sfc.Select(e => e.Y + e.Height).DefaultIfEmpty(0).Max() + 2 * Gap);
       }
 
       public Pou Pou { get; }
 
       static bool IsBranch(SfcElement e) => e.Kind.EndsWith("Divergence") || e.Kind.EndsWith("Convergence");
 
-      static Rectangle Bounds(SfcElement e) => new Rectangle(e.X + Margin, e.Y + Margin, e.Width, e.Height);
+      static Rectangle Box(SfcElement e) => new Rectangle(e.X + Gap, e.Y + Gap, e.Width, e.Height);
 
       protected override void OnPaint(PaintEventArgs e)
       {
@@ -55,9 +55,9 @@ namespace SFCView
          var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
          foreach (var element in Pou.Sfc)
          {
-            var r = Bounds(element);
+            var r = Box(element);
             foreach (var source in element.Inputs.Select(id => Pou.Sfc.FirstOrDefault(s => s.LocalId == id)).Where(s => s != null))
-               DrawConnection(g, Bounds(source), IsBranch(source), r, IsBranch(element), element.Kind == PLCopen_CLASSModel_TagNames.ACTIONBLOCK_TYPE);
+               DrawConnection(g, Box(source), IsBranch(source), r, IsBranch(element), element.Kind == PLCopen_CLASSModel_TagNames.ACTIONBLOCK_TYPE);
             switch (element.Kind)
             {
                case PLCopen_CLASSModel_TagNames.STEP_TYPE:

@@ -13,7 +13,7 @@ namespace Templates
    /// </summary>
    public class TimeAxisChart : Control
    {
-      const int LabelWidth = 120, RowHeight = 28, AxisHeight = 30, Margin = 10;
+      const int LabelWidth = 120, RowHeight = 28, AxisHeight = 30, Gap = 10;
 
       public TimeAxisChart(Pou pou, List<(string Label, List<(double Start, double End)> Spans)> rows, bool signal)
       {
@@ -48,25 +48,25 @@ namespace Templates
          var g = e.Graphics;
          if (Rows.Count == 0)
          {
-            g.DrawString(HasSfc ? "Nothing to show." : "This pou has no SFC body.", Font, Brushes.Black, Margin, Margin);
+            g.DrawString(HasSfc ? "Nothing to show." : "This pou has no SFC body.", Font, Brushes.Black, Gap, Gap);
             return;
          }
          double total = Math.Max(Total, 1);
-         float width = Math.Max(Width - LabelWidth - 2 * Margin, 1);
-         float X(double t) => LabelWidth + Margin + (float)(t / total * width);
-         float axisY = Margin + AxisHeight - 10;
+         float width = Math.Max(Width - LabelWidth - 2 * Gap, 1);
+         float X(double t) => LabelWidth + Gap + (float)(t / total * width);
+         float axisY = Gap + AxisHeight - 10;
          g.DrawLine(Pens.Black, X(0), axisY, X(total), axisY);
          double tick = Math.Pow(10, Math.Floor(Math.Log10(total)));
          if (total / tick < 4) tick /= 2;
          for (double t = 0; t <= total + 1e-9; t += tick)
          {
             g.DrawLine(Pens.Black, X(t), axisY - 4, X(t), axisY + 4);
-            g.DrawString(t + " s", Font, Brushes.Black, X(t) - 8, Margin - 4);
+            g.DrawString(t + " s", Font, Brushes.Black, X(t) - 8, Gap - 4);
          }
          for (int i = 0; i < Rows.Count; i++)
          {
-            float top = Margin + AxisHeight + i * RowHeight;
-            g.DrawString(Rows[i].Label, Font, Brushes.Black, Margin, top + 6);
+            float top = Gap + AxisHeight + i * RowHeight;
+            g.DrawString(Rows[i].Label, Font, Brushes.Black, Gap, top + 6);
             float low = top + RowHeight - 6, high = top + 6;
             float x = X(0);
             foreach (var span in Rows[i].Spans.OrderBy(s => s.Start))
