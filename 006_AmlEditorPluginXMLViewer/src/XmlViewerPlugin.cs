@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Aml.Editor.Plugin.Contracts;
 using Aml.Editor.Plugin.WPFBase;
+using Aml.Editor.Plugin.XMLViewer.Commands;
 using Aml.Editor.Plugin.XMLViewer.ViewModels;
 using Aml.Engine.CAEX;
 using ICSharpCode.AvalonEdit;
@@ -25,10 +26,20 @@ namespace Aml.Editor.Plugin.XMLViewer
             ViewModel = new XmlTextEditorViewModel();
             var editor = new TextEditor { Document = ViewModel.XmlTextDocument };
             CommandBindings.AddRange(ViewModel.CommandBindings);
+            var clean = ((XmlTextEditorCommands)ViewModel.Commands).Clean;
+            Operations = new ItemOperations
+            {
+                new ItemOperationViewModel { Name = "Clean", ToolTip = "Clear the text", Command = clean, CommandParameter = editor,
+                    IsEnabled = true, Identifier = ((WPFCommand<object>)clean).Identifier }
+            };
+            SeparatorItem.AddSeparatorItem(Operations);
+            foreach (var (name, toolTip, command) in new[] { ("Copy", "Copy the selected text", ApplicationCommands.Copy),
+                ("Undo", "Undo the last change", ApplicationCommands.Undo), ("Redo", "Redo the last undone change", ApplicationCommands.Redo) })
+                Operations.Add(new ItemOperationViewModel { Name = name, ToolTip = toolTip, Command = command, CommandParameter = editor, IsEnabled = true });
             var toolBar = new ToolBar();
-            foreach (var (name, command) in new[] { ("Clean", ((XmlTextEditorCommands)ViewModel.Commands).Clean),
-                ("Copy", ApplicationCommands.Copy), ("Undo", ApplicationCommands.Undo), ("Redo", ApplicationCommands.Redo) })
-                toolBar.Items.Add(new Button { Content = name, Command = command, CommandParameter = editor });
+            foreach (var operation in Operations)
+                toolBar.Items.Add(operation.Identifier == SeparatorItem.Separator ? (object)new Separator()
+                    : new Button { Content = operation.Name, ToolTip = operation.ToolTip, Command = operation.Command, CommandParameter = operation.CommandParameter });
             var panel = new DockPanel();
             DockPanel.SetDock(toolBar, Dock.Top);
             panel.Children.Add(toolBar);
@@ -37,6 +48,11 @@ namespace Aml.Editor.Plugin.XMLViewer
         }
 
         public XmlTextEditorViewModel ViewModel { get; }
+
+        /// <summary>
+        /// The toolbar entries, in the order the toolbar shows them.
+        /// </summary>
+        public ItemOperations Operations { get; }
 
         public override DockPositionEnum InitialDockPosition => DockPositionEnum.Center;
 
