@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
 using Aml.Editor.PlugInManager.Helper;
 using Aml.Editor.PlugInManager.Loader;
 using Aml.Editor.PlugInManager.ViewModels;
@@ -100,6 +104,34 @@ namespace Aml.Editor.PlugInManager.Tests
             Assert.Equal(("Example PlugIn", new Version(1, 2, 0, 0), "Someone"), (plugin.Name, plugin.Version, plugin.Author));
             Assert.True(NugetPluginInspector.DownloadPlugIn(uri, plugin, NewFolder(), out _));
             Assert.Equal(Path.GetFileName(Viewer), Path.GetFileName(plugin.FilePath));
+        }
+    
+        [Fact]
+        public void SystemStoreIsReadAndDownloaded()
+        {
+            var store = NewFolder();
+            var entry = NewFolder(store, "PlugIns", "Viewer");
+            using (var zip = ZipFile.Open(Path.Combine(entry, "Viewer.zip"), ZipArchiveMode.Create))
+                zip.CreateEntryFromFile(Viewer, Path.GetFileName(Viewer));
+            using (var metadata = File.Create(Path.Combine(entry, "Metadata.xml")))
+                new DataContractSerializer(typeof(PluginViewModel)).WriteObject(metadata, new PluginViewModel { Name = "PLCopenXML-Viewer", VersionText = "1.3", Author = "Example Viewer Team" });
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (PluginStore.Program.Start(store, port))
+            {
+                var inspector = new GitHubPluginInspector(new Uri($"http://localhost:{port}/"));
+                var plugin = Assert.Single(inspector.ReadPlugIns(out var message));
+                Assert.Equal("", message);
+                Assert.Equal(("PLCopenXML-Viewer", new Version(1, 3), "Example Viewer Team"), (plugin.Name, plugin.Version, plugin.Author));
+                Assert.Equal($"http://localhost:{port}/files/PlugIns/Viewer/Viewer.zip", plugin.FilePath);
+
+                var downloads = NewFolder();
+                Assert.True(inspector.DownloadPlugIn(plugin, downloads, out message), message);
+                var folder = Path.GetDirectoryName(Directory.GetFiles(downloads, "Metadata.xml", SearchOption.AllDirectories).Single());
+                Assert.True(File.Exists(Path.Combine(folder, Path.GetFileName(Viewer))));
+            }
         }
     }
 }
