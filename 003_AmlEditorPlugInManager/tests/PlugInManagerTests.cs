@@ -105,7 +105,7 @@ namespace Aml.Editor.PlugInManager.Tests
             Assert.True(NugetPluginInspector.DownloadPlugIn(uri, plugin, NewFolder(), out _));
             Assert.Equal(Path.GetFileName(Viewer), Path.GetFileName(plugin.FilePath));
         }
-    
+
         [Fact]
         public void SystemStoreIsReadAndDownloaded()
         {

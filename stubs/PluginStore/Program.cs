@@ -53,8 +53,9 @@ namespace PluginStore
         {
             var requested = Uri.UnescapeDataString(request.Url.AbsolutePath);
             var baseUrl = request.Url.GetLeftPart(UriPartial.Authority) + "/";
+            var download = requested.StartsWith("/" + Files);
             var contents = requested.IndexOf("/contents", StringComparison.Ordinal);
-            var relative = requested.StartsWith("/" + Files) ? requested.Substring(Files.Length + 1)
+            var relative = download ? requested.Substring(Files.Length + 1)
                 : requested.Contains("/repositories/") && contents >= 0 ? requested.Substring(contents + "/contents".Length).Trim('/') : null;
             var full = relative == null ? null : Path.Combine(root, relative.Replace('/', Path.DirectorySeparatorChar));
             byte[] body;
@@ -64,7 +65,7 @@ namespace PluginStore
                 response.ContentType = "application/json";
                 body = Encoding.UTF8.GetBytes("{\"message\":\"Not Found\"}");
             }
-            else if (requested.StartsWith("/" + Files))
+            else if (download)
             {
                 body = File.ReadAllBytes(full);
             }
