@@ -268,9 +268,8 @@ namespace AML.Editor.IPC
 					do
 					{
 						temp = sr.ReadLine();
-						// ReadLine returns null at end of stream, so this throws if the host
-						// closes before SYNC arrives.
-						if (temp.StartsWith("SYNC"))
+						// ReadLine returns null at end of stream: the host closed before SYNC.
+						if (temp == null || temp.StartsWith("SYNC"))
 						{
 							break;
 						}

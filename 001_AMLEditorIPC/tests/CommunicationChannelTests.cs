@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Threading;
 using Xunit;
 
@@ -30,6 +31,17 @@ namespace AML.Editor.IPC.Tests
 			Assert.Equal("Success", replies[0].Result);
 			Assert.Equal(EditorComandEnum.SelectByIdCommand, replies[1].Command.CommandType);
 			Assert.StartsWith("Error: ", replies[1].Result);
+		}
+
+		[Fact]
+		public void HostClosingBeforeSyncDisconnectsEditorSide()
+		{
+			var toEditor = new AnonymousPipeServerStream(PipeDirection.Out);
+			var fromEditor = new AnonymousPipeServerStream(PipeDirection.In);
+			var disconnected = new ManualResetEventSlim();
+			new CommunicationChannel("Test").ConnectToPipe(toEditor.GetClientHandleAsString() + ":::" + fromEditor.GetClientHandleAsString(), m => { }, disconnected.Set);
+			toEditor.Dispose();
+			Assert.True(disconnected.Wait(TimeSpan.FromSeconds(30)));
 		}
 
 		[Fact]
