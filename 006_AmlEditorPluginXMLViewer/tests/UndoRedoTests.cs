@@ -53,6 +53,12 @@ namespace Aml.Editor.Plugin.XMLViewer.Tests
             list.RemoveAt(0);
             manager.Undo();
             Assert.Equal(new[] { "x" }, list);
+            manager.InsertObjectforUndoRedo(new CollectionChangeUndoEvent(list, ListChangedType.ItemChanged, 0, "z", "x"));
+            list[0] = "z";
+            manager.Undo();
+            Assert.Equal(new[] { "x" }, list);
+            manager.Redo();
+            Assert.Equal(new[] { "z" }, list);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace Aml.Editor.Plugin.XMLViewer.UndoRedo
 {
     /// <summary>
     /// Records one list change. Undo reverses it and Redo reapplies it, using the stored index and
-    /// value.
+    /// value; a changed item also keeps the value it replaced, which Undo puts back.
     /// </summary>
     public class CollectionChangeUndoEvent : IUndoEvent
     {
@@ -13,12 +13,14 @@ namespace Aml.Editor.Plugin.XMLViewer.UndoRedo
         private readonly int _index;
         private readonly IList _target;
         private readonly object _value;
+        private readonly object _oldValue;
 
-        public CollectionChangeUndoEvent(IList target, ListChangedType command, int index, object value)
+        public CollectionChangeUndoEvent(IList target, ListChangedType command, int index, object value, object oldValue = null)
         {
             _target = target;
             _command = command;
             _value = value;
+            _oldValue = oldValue;
             _index = index;
         }
 
@@ -64,7 +66,7 @@ namespace Aml.Editor.Plugin.XMLViewer.UndoRedo
                 case ListChangedType.ItemChanged:
                     {
                         _target.RemoveAt(_index);
-                        _target.Insert(_index, _value);
+                        _target.Insert(_index, _oldValue);
                         break;
                     }
                 case ListChangedType.ItemMoved:

@@ -167,13 +167,13 @@ namespace Aml.Editor.Plugin.XMLViewer.ViewModels
         public static Tuple<XElement, XElement, XElement> GetOriginalParent(XElement xElement)
         {
             // Pasted elements are freshly parsed copies, so matching compares deep XML value
-            // rather than reference. Candidates are found by local name, and the comparer then
-            // checks the full name and content. The first match wins.
+            // rather than reference. Candidates are found by their full name, and the comparer
+            // then checks the content. The first match wins.
             var comparer = new XNodeEqualityComparer();
 
             foreach(var parent in ParentsOfCopies)
             {
-                foreach(var descendant in parent.Elements(xElement.Name.LocalName))
+                foreach(var descendant in parent.Elements(xElement.Name))
                 {
                     if(comparer.Equals(descendant, xElement))
                         return new Tuple<XElement, XElement, XElement>(parent, descendant, xElement);
@@ -200,7 +200,7 @@ namespace Aml.Editor.Plugin.XMLViewer.ViewModels
 
             foreach(var parent in parents)
             {
-                foreach(var descendant in parent.Elements(xElement.Name.LocalName))
+                foreach(var descendant in parent.Elements(xElement.Name))
                 {
                     if(comparer.Equals(descendant, xElement))
                         return new Tuple<XElement, XElement, XElement>(parent, descendant, xElement);

@@ -63,6 +63,16 @@ namespace Aml.Editor.Plugin.XMLViewer.ViewModels
             }
         }
 
+        /// <summary>
+        /// Clear raises a Reset that lists no old items, so the options are unsubscribed here.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach(var option in this)
+                option.PropertyChanged -= optionPropertyChanged;
+            base.ClearItems();
+        }
+
         private void optionPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var option = sender as ViewingOption;
