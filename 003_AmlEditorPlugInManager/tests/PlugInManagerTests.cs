@@ -131,6 +131,7 @@ namespace Aml.Editor.PlugInManager.Tests
                 Assert.True(inspector.DownloadPlugIn(plugin, downloads, out message), message);
                 var folder = Path.GetDirectoryName(Directory.GetFiles(downloads, "Metadata.xml", SearchOption.AllDirectories).Single());
                 Assert.True(File.Exists(Path.Combine(folder, Path.GetFileName(Viewer))));
+                Assert.Equal(folder, plugin.DownloadFolder);
             }
         }
     }

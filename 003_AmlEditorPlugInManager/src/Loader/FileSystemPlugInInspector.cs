@@ -50,8 +50,11 @@ namespace Aml.Editor.PlugInManager.Loader
                 return null;
             }
             Bitmap item = icon.ToBitmap();
-            if (SystemIconsImageListWrapper.DoImagesMatch(ref defaultItem, ref item))
+            bool isDefault = SystemIconsImageListWrapper.DoImagesMatch(ref defaultItem, ref item);
+            item.Dispose();
+            if (isDefault)
             {
+                icon.Dispose();
                 return null;
             }
             return icon;

@@ -40,6 +40,7 @@ namespace Aml.Editor.PlugInManager.Loader
                 string targetF = plugInFolder;
                 if (DownloadPluginFile(plugin.FilePath, ref targetF, out message))
                 {
+                    plugin.DownloadFolder = targetF;
                     DirectoryInfo info = new DirectoryInfo(targetF);
                     FileSystemInfo target =
                         info.EnumerateFileSystemInfos(Path.GetFileName(plugin.FilePath)).FirstOrDefault()

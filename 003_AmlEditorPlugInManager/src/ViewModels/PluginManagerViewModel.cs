@@ -135,9 +135,8 @@ namespace Aml.Editor.PlugInManager.ViewModels
             }
 
             _pluginData.PluginDataInitializer();
-            // The pending markers are applied once. After that the managed list is emptied and the
-            // file rewritten, so no removal or update carries over to a later start.
-            _pluginData.ManagedPlugIns.Clear();
+            // The pending markers are applied once: removed entries are gone and updates are no
+            // longer marked, so rewriting the file keeps the records without carrying either over.
             XmlReaderWriter.WriteObject(PluginManagerFile, _pluginData);
         }
 
@@ -456,7 +455,9 @@ namespace Aml.Editor.PlugInManager.ViewModels
             }
 
             PluginManagerView = pluginManagerView;
-            // Selection changes drive the CanExecute state of the commands from here on.
+            // Selection changes drive the CanExecute state of the commands from here on, through
+            // one handler however often the window is shown.
+            SelectedPlugins.CollectionChanged -= SelectedPlugins_CollectionChanged;
             SelectedPlugins.CollectionChanged += SelectedPlugins_CollectionChanged;
             UpdateCommandsExecution();
         }
@@ -859,10 +860,8 @@ namespace Aml.Editor.PlugInManager.ViewModels
         private void PluginsSearchingStatusChanged(object sender, PropertyChangedEventArgs e)
         {
             // Loading state is only forwarded while the source dialog is open.
-            if (_pluginSourceEditModel == null)
-                return;
             var task = sender as NotifyTaskCompletion<bool>;
-            if (task != null)
+            if (task != null && _pluginSourceEditModel != null)
             {
                 if (task.IsRunning && (e.PropertyName == "IsRunning"))
                 {
@@ -907,7 +906,8 @@ namespace Aml.Editor.PlugInManager.ViewModels
                 oldVersion.MarkedToDelete = true;
             }
 
-            // Installing the new version
+            // Installing the new version; UninstallPlugIns keeps it only if this folder exists.
+            plugin.DirPath = plugin.DownloadFolder;
             plugin.Source = new PluginSourceViewModel {SourceLocation = PlugInCache, Name = "Cache"};
             // Together with the cache source above, this makes UpdatePlugIns at the next start
             // copy this version from PlugInCache into PlugInFolder.
