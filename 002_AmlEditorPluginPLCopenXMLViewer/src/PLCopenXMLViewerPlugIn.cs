@@ -253,8 +253,10 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer
             Add(new PLCopenView(tableTab, "PLCopen tables") {FilePath = file});
             ViewAdded?.Invoke(this, this[Count - 1]);
          }
-         catch
+         catch (Exception e)
          {
+            // The views built so far stay; the user is told why the others are missing.
+            System.Windows.MessageBox.Show(e.Message);
          }
 
          // add event handlers, so that the plugin will react to the close request of the individual views.
@@ -374,7 +376,8 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer
 
       private bool FilesAreEqual(string filePath)
       {
-         if (string.IsNullOrEmpty(_lastfilePath))
+         // A document without a path (a stream without URI) never equals the last one.
+         if (string.IsNullOrEmpty(_lastfilePath) || filePath == null)
             return false;
 
          // Both paths are unescaped and made absolute, so escaped and relative spellings of one
