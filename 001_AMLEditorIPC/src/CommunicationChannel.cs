@@ -33,8 +33,7 @@ namespace AML.Editor.IPC
 
 		internal void SendResponse(ResponseMessage response)
 		{
-			string r= response.ToString();
-			SendText(r, ref msgError);
+			SendText(response.ToString(), ref msgError);
 		}
 		DisconnectDelegate disconnectCallback;
 		internal static string ConnectionID="A6C0F0DE5B0C4F04A3B92BC156BA3E3C";
@@ -128,19 +127,17 @@ namespace AML.Editor.IPC
 				{
 					while (IsConnected && inComingServerPipe.IsConnected)
 					{
-						string temp = sr.ReadLine();
+						string line = sr.ReadLine();
 						// End of stream: the editor has gone.
-						if (temp == null) break;
+						if (line == null) break;
+						ResponseMessage rm = ResponseMessage.Create(line);
+						responseCallback?.Invoke(rm);
+						// A reply that carries a command ends the command in flight and lets
+						// the next queued command go out after a short pause.
+						if (rm.Command != null)
 						{
-							ResponseMessage rm = ResponseMessage.Create(temp);
-							responseCallback?.Invoke(rm);
-							// A reply that carries a command ends the command in flight and lets
-							// the next queued command go out after a short pause.
-							if (rm.Command != null)
-							{
-								Thread.Sleep(100);
-								SendPending();
-							}
+							Thread.Sleep(100);
+							SendPending();
 						}
 					}
 				}
@@ -166,8 +163,7 @@ namespace AML.Editor.IPC
             {
 				if (_sended == null)
 				{
-					string message = sm.ToString();
-					SendText(message, ref msgError);
+					SendText(sm.ToString(), ref msgError);
 					_sended = sm;
 				}
 				else
@@ -243,9 +239,9 @@ namespace AML.Editor.IPC
 		{
 			// The handle string is "outHandle:::inHandle" as seen from the host, so the host's
 			// outgoing handle becomes this side's incoming one.
-			string[] ss = Regex.Split(clientHandles, ":::");
-			incomingHandle = ss[0];
-			outgoingHandle = ss[1];
+			string[] handles = Regex.Split(clientHandles, ":::");
+			incomingHandle = handles[0];
+			outgoingHandle = handles[1];
 
 			this.sendCallback = sendCallback;
 			disconnectCallback = disconnectEvent;
@@ -264,12 +260,12 @@ namespace AML.Editor.IPC
 				using (var sr = new StreamReader(clientIn))
 				{
 
-					string temp;
+					string line;
 					do
 					{
-						temp = sr.ReadLine();
+						line = sr.ReadLine();
 						// ReadLine returns null at end of stream: the host closed before SYNC.
-						if (temp == null || temp.StartsWith("SYNC"))
+						if (line == null || line.StartsWith("SYNC"))
 						{
 							break;
 						}
@@ -278,10 +274,10 @@ namespace AML.Editor.IPC
 					// Only after SYNC are lines treated as JSON SendMessage objects.
 					while (IsConnected && clientIn.IsConnected)
 					{
-						temp = sr.ReadLine();
+						line = sr.ReadLine();
 						// End of stream: the host has closed the channel.
-						if (temp == null) break;
-						sendCallback?.Invoke(SendMessage.Create(temp));
+						if (line == null) break;
+						sendCallback?.Invoke(SendMessage.Create(line));
 					}
 
 					IsConnected = false;
