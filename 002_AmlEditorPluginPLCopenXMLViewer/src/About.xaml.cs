@@ -30,7 +30,7 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer
 
       private void Close_Click(object sender, RoutedEventArgs e)
       {
-         base.Close();
+         Close();
       }
 
       private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)

@@ -238,14 +238,14 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer
             Add(new PLCopenView(impulseTab, "Impulse view"){FilePath = file});
             ViewAdded?.Invoke(this, this[Count - 1]);
 
-            var SFCTab = SFCView.SFCTabControl.Instance;
-            SFCTab.InitializeControls();
-            Add(new PLCopenView(SFCTab, "SFC view") { FilePath = file });
+            var sfcTab = SFCView.SFCTabControl.Instance;
+            sfcTab.InitializeControls();
+            Add(new PLCopenView(sfcTab, "SFC view") { FilePath = file });
             ViewAdded?.Invoke(this, this[Count - 1]);
 
             TextView.TextView textView = TextView.TextView.Instance;
             textView.TextViewTree.Rebuild();
-            Add(new PLCopenView(TextView.TextView.Instance, "Text view"){FilePath = file});
+            Add(new PLCopenView(textView, "Text view"){FilePath = file});
             ViewAdded?.Invoke(this, this[Count - 1]);
 
             var tableTab = TableView.TableViewTabControl.Instance;

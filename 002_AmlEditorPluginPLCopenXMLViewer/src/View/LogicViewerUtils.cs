@@ -11,8 +11,7 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer.View
        /// </summary>
        public static void InitializePOUCollection(XmlDocument plcDoc)
        {
-          POUs pouCollection;
-          pouCollection = POUs.Instance;
+          POUs pouCollection = POUs.Instance;
           pouCollection.Collection.Clear();
           pouCollection.Load(plcDoc);
        }
