@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Primitives;
 using System.ComponentModel.Composition.ReflectionModel;
 using System.Drawing;
 using System.Globalization;
@@ -10,7 +11,6 @@ using System.Reflection;
 using System.Security;
 using System.Security.Permissions;
 using System.Threading;
-using PlugInExport = System.ComponentModel.Composition.Primitives.ExportDefinition;
 
 namespace Aml.Editor.PlugInManager.Loader
 {
@@ -173,7 +173,7 @@ namespace Aml.Editor.PlugInManager.Loader
         internal List<PlugInInfo> PerformScan(string folderLocation)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(folderLocation);
-            List<PlugInInfo> temp2 = new List<PlugInInfo>();
+            List<PlugInInfo> plugIns = new List<PlugInInfo>();
             if (!directoryInfo.Exists)
             {
                 throw new Exception("Folder not exists: " + directoryInfo.FullName);
@@ -183,7 +183,7 @@ namespace Aml.Editor.PlugInManager.Loader
             {
                 foreach (var part in aggregateCatalog.Parts)
                 {
-                    PlugInExport export =
+                    ExportDefinition export =
                         part.ExportDefinitions.FirstOrDefault(e => e.ContractName.StartsWith("Aml.Editor"));
                     if (export == null)
                     {
@@ -193,7 +193,7 @@ namespace Aml.Editor.PlugInManager.Loader
                     var metaData = export.Metadata;
 
                     PlugInInfo info = PlugInInfoFromAssembly(assembly);
-                    if (export.Metadata.Count >= 3)
+                    if (metaData.Count >= 3)
                     {
                         if (metaData.TryGetValue("DisplayName", out var name))
                         {
@@ -203,18 +203,18 @@ namespace Aml.Editor.PlugInManager.Loader
                         {
                             info.Author = author.ToString();
                         }
-                        if (metaData.TryGetValue("Description", out var des))
+                        if (metaData.TryGetValue("Description", out var description))
                         {
-                            info.Description = des.ToString();
+                            info.Description = description.ToString();
                         }
                         if (metaData.TryGetValue("Owner", out var owner))
                         {
                             info.Owner = owner.ToString();
                         }
                     }
-                    temp2.Add(info);
+                    plugIns.Add(info);
                 }
-                return temp2;
+                return plugIns;
             }
         }
 

@@ -37,14 +37,13 @@ namespace Aml.Editor.PlugInManager.Loader
             }
             try
             {
-                string targetF = plugInFolder;
-                if (DownloadPluginFile(plugin.FilePath, ref targetF, out message))
+                string targetFolder = plugInFolder;
+                if (DownloadPluginFile(plugin.FilePath, ref targetFolder, out message))
                 {
-                    plugin.DownloadFolder = targetF;
-                    DirectoryInfo info = new DirectoryInfo(targetF);
+                    plugin.DownloadFolder = targetFolder;
+                    DirectoryInfo info = new DirectoryInfo(targetFolder);
                     FileSystemInfo target =
-                        info.EnumerateFileSystemInfos(Path.GetFileName(plugin.FilePath)).FirstOrDefault()
-                        ;
+                        info.EnumerateFileSystemInfos(Path.GetFileName(plugin.FilePath)).FirstOrDefault();
                     if (target != null)
                     {
                         plugin.FilePath = target.FullName;
@@ -65,9 +64,9 @@ namespace Aml.Editor.PlugInManager.Loader
 
         public static bool IsReady()
         {
-            if ((_whenDoesTheLimitReset.HasValue &&
-                 (((DateTimeOffset.UtcNow - _whenDoesTheLimitReset) ?? new TimeSpan(0L)).TotalMilliseconds <= 0f)) &&
-                ((_howManyRequestsDoIHaveLeft != null) && (_howManyRequestsDoIHaveLeft == 0)))
+            if (_whenDoesTheLimitReset.HasValue &&
+                (DateTimeOffset.UtcNow - _whenDoesTheLimitReset.Value).TotalMilliseconds <= 0 &&
+                _howManyRequestsDoIHaveLeft == 0)
             {
                 return false;
             }
@@ -78,18 +77,18 @@ namespace Aml.Editor.PlugInManager.Loader
         public bool DownloadPluginFile(string downloadLink, ref string folder, out string message)
         {
             message = "";
-            string str = Path.GetDirectoryName(downloadLink)?.Split(new[] { "\\", ":" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
-            if (!string.IsNullOrEmpty(str))
+            string subFolder = Path.GetDirectoryName(downloadLink)?.Split(new[] { "\\", ":" }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+            if (!string.IsNullOrEmpty(subFolder))
             {
-                folder = Path.Combine(folder, str);
+                folder = Path.Combine(folder, subFolder);
                 DirectoryInfo info = Directory.CreateDirectory(folder);
-                foreach (FileInfo info2 in info.GetFiles())
+                foreach (FileInfo file in info.GetFiles())
                 {
-                    info2.Delete();
+                    file.Delete();
                 }
-                foreach (DirectoryInfo info3 in info.GetDirectories())
+                foreach (DirectoryInfo directory in info.GetDirectories())
                 {
-                    info3.Delete(true);
+                    directory.Delete(true);
                 }
             }
 
@@ -119,15 +118,15 @@ namespace Aml.Editor.PlugInManager.Loader
                             doc.Save(Path.Combine(folder, "Metadata.xml"));
                         }
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        message = "error reading plugIn meta data from " + _source + ":\n" + e1.Message;
+                        message = "error reading plugIn meta data from " + _source + ":\n" + ex.Message;
                         return false;
                     }
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    message = "error download plugIn meta data from " + _source + ":\n" + e2.Message;
+                    message = "error download plugIn meta data from " + _source + ":\n" + ex.Message;
                     return false;
                 }
             }
@@ -154,36 +153,35 @@ namespace Aml.Editor.PlugInManager.Loader
                 DataContractSerializer serializer = new DataContractSerializer(typeof(PluginViewModel));
                 foreach (RepositoryContent content in contents)
                 {
-                    IReadOnlyList<RepositoryContent> contents2 =
+                    IReadOnlyList<RepositoryContent> pluginContents =
                         _client.Repository.Content.GetAllContents(125719807L, content.Path).Result;
                     _howManyRequestsDoIHaveLeft--;
                     if (NotifyRateLimit(out message))
                     {
                         return result;
                     }
-                    RepositoryContent content2 =
-                        contents2.FirstOrDefault(c => !string.IsNullOrEmpty(c.DownloadUrl) && c.DownloadUrl.EndsWith(".zip"));
-                    RepositoryContent content3 =
-                        contents2.FirstOrDefault(c => !string.IsNullOrEmpty(c.DownloadUrl) && c.DownloadUrl.EndsWith(".xml"));
-                    if (content3 != null)
+                    RepositoryContent zipContent =
+                        pluginContents.FirstOrDefault(c => !string.IsNullOrEmpty(c.DownloadUrl) && c.DownloadUrl.EndsWith(".zip"));
+                    RepositoryContent metadataContent =
+                        pluginContents.FirstOrDefault(c => !string.IsNullOrEmpty(c.DownloadUrl) && c.DownloadUrl.EndsWith(".xml"));
+                    if (metadataContent != null)
                     {
-                        IReadOnlyList<RepositoryContent> contents3 =
-                            _client.Repository.Content.GetAllContents(125719807L, content3.Path).Result;
+                        IReadOnlyList<RepositoryContent> metadataContents =
+                            _client.Repository.Content.GetAllContents(125719807L, metadataContent.Path).Result;
                         _howManyRequestsDoIHaveLeft--;
-                        if ((contents3.Count == 1) && (contents3[0].Content != null))
+                        if ((metadataContents.Count == 1) && (metadataContents[0].Content != null))
                         {
                             XmlReaderSettings settings = new XmlReaderSettings
                             {
                                 IgnoreComments = true,
                                 IgnoreWhitespace = true
                             };
-                            using (XmlReader reader = XmlReader.Create(new StringReader(contents3[0].Content), settings))
+                            using (XmlReader reader = XmlReader.Create(new StringReader(metadataContents[0].Content), settings))
                             {
-                                var xxx = serializer.ReadObject(reader);
-                                PluginViewModel plugIn = xxx as PluginViewModel;
+                                PluginViewModel plugIn = serializer.ReadObject(reader) as PluginViewModel;
                                 if (plugIn != null)
                                 {
-                                    plugIn.FilePath = content2?.DownloadUrl;
+                                    plugIn.FilePath = zipContent?.DownloadUrl;
                                 }
                                 result.Add(plugIn);
                             }
@@ -206,7 +204,7 @@ namespace Aml.Editor.PlugInManager.Loader
         private static bool NotifyRateLimit(out string message)
         {
             message = "";
-            if ((_howManyRequestsDoIHaveLeft != null) && (_howManyRequestsDoIHaveLeft == 0))
+            if (_howManyRequestsDoIHaveLeft == 0)
             {
                 if (_notified)
                 {
@@ -215,14 +213,8 @@ namespace Aml.Editor.PlugInManager.Loader
                 _notified = true;
                 TimeSpan? timeSpan =
                     _whenDoesTheLimitReset - DateTimeOffset.UtcNow;
-                message = " Access to system plugIn store currently not possible. Try again at {0}";
-                DateTime now = DateTime.Now;
-                TimeSpan? nullable2 = timeSpan;
-                // ReSharper disable once RedundantNameQualifier
-                System.DateTime? val2 = nullable2.HasValue
-                    ? now + nullable2.GetValueOrDefault()
-                    : (System.DateTime?)null;
-                message = string.Format(message, val2);
+                message = string.Format(" Access to system plugIn store currently not possible. Try again at {0}",
+                    DateTime.Now + timeSpan);
                 return true;
             }
             return false;

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
 using Aml.Editor.PlugInManager.Loader;
-using FileSystemPlugInInspector = Aml.Editor.PlugInManager.Loader.FileSystemPlugInInspector;
 
 namespace Aml.Editor.PlugInManager.ViewModels
 {
@@ -236,11 +235,11 @@ namespace Aml.Editor.PlugInManager.ViewModels
         /// Leaves the source out if the list already contains it, so re-initialising adds no
         /// duplicates.
         /// </summary>
-        void AddPlugInSource(PluginSourceViewModel defaultSystemSource)
+        void AddPlugInSource(PluginSourceViewModel source)
         {
-            if (!this.PlugInSources.Contains(defaultSystemSource))
+            if (!this.PlugInSources.Contains(source))
             {
-                this.PlugInSources.Insert(0, defaultSystemSource);
+                this.PlugInSources.Insert(0, source);
             }
         }
 
@@ -275,9 +274,9 @@ namespace Aml.Editor.PlugInManager.ViewModels
             return false;
         }
 
-        void RaisePropertyChanged(string pName)
+        void RaisePropertyChanged(string propertyName)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(pName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
@@ -289,7 +288,6 @@ namespace Aml.Editor.PlugInManager.ViewModels
             {
                 return Enumerable.Empty<PluginViewModel>();
             }
-            string[] _;
             var result =
                 FileSystemPlugInInspector.ScanAssembliesForExportedPlugInType(source.SourceLocation, out _).Select(
                     PluginViewModel.CreateFromPluginInspector).ToList();

@@ -69,7 +69,7 @@ namespace Aml.Editor.PlugInManager.ViewModels
         /// <summary>
         /// Helper to search for PlugIns
         /// </summary>
-        private NotifyTaskCompletion<bool> _plugingsSearching;
+        private NotifyTaskCompletion<bool> _pluginsSearching;
 
         /// <summary>
         /// The Model with the Sources
@@ -141,7 +141,7 @@ namespace Aml.Editor.PlugInManager.ViewModels
         }
 
         /// <summary>
-        /// Private Konstructur for the Singleton
+        /// Private constructor for the Singleton
         /// </summary>
         private PluginManagerViewModel()
         {
@@ -149,7 +149,7 @@ namespace Aml.Editor.PlugInManager.ViewModels
         }
 
         /// <summary>
-        /// FooPlugin-Property
+        /// The loaded plug-ins behind Plugins
         /// </summary>
         private ObservableCollection<(IAMLEditorPlugin plugin, IAMLEditorPluginMetadata metadata)> _plugins { get; set; }
 
@@ -353,14 +353,14 @@ namespace Aml.Editor.PlugInManager.ViewModels
         /// </summary>
         public NotifyTaskCompletion<bool> PluginsSearching
         {
-            get { return _plugingsSearching; }
+            get { return _pluginsSearching; }
             private set
             {
-                if (_plugingsSearching != null)
-                    _plugingsSearching.PropertyChanged -= PluginsSearchingStatusChanged;
-                _plugingsSearching = value;
-                if (_plugingsSearching != null)
-                    _plugingsSearching.PropertyChanged += PluginsSearchingStatusChanged;
+                if (_pluginsSearching != null)
+                    _pluginsSearching.PropertyChanged -= PluginsSearchingStatusChanged;
+                _pluginsSearching = value;
+                if (_pluginsSearching != null)
+                    _pluginsSearching.PropertyChanged += PluginsSearchingStatusChanged;
                 RaisePropertyChanged(() => PluginsSearching);
             }
         }
@@ -489,45 +489,45 @@ namespace Aml.Editor.PlugInManager.ViewModels
             var directory = new DirectoryInfo(PlugInFolder);
             // pluginViewModels is already a separate list, so removing entries from ManagedPlugIns
             // inside the loop does not disturb this enumeration.
-            foreach (var m in pluginViewModels.ToList())
+            foreach (var plugin in pluginViewModels)
             {
-                if (!string.IsNullOrEmpty(m.DirPath))
+                if (!string.IsNullOrEmpty(plugin.DirPath))
                 {
-                    var uninstalledDir = new DirectoryInfo(m.DirPath);
+                    var uninstalledDir = new DirectoryInfo(plugin.DirPath);
 
                     if (uninstalledDir.Exists)
                         uninstalledDir.Delete(true);
                 }
                 // existing before update
-                else if (!string.IsNullOrEmpty(m.FilePath) && File.Exists(m.FilePath))
+                else if (!string.IsNullOrEmpty(plugin.FilePath) && File.Exists(plugin.FilePath))
                 {
-                    foreach (var d in directory.GetDirectories())
+                    foreach (var subDirectory in directory.GetDirectories())
                     {
                         // An entry without DirPath loses the first subfolder of PlugInFolder whose
                         // full path starts the plug-in's file path. The whole subfolder is
                         // removed, not just the file.
-                        if (!Path.GetFullPath(m.FilePath).StartsWith(d.FullName)) continue;
-                        d.Delete(true);
+                        if (!Path.GetFullPath(plugin.FilePath).StartsWith(subDirectory.FullName)) continue;
+                        subDirectory.Delete(true);
                         break;
                     }
                 }
 
                 // if there is an update, this must uninstall
                 // mark it to update and install the update
-                if (m.NewVersion != null && m.NewVersion.MarkedToUpdate)
+                if (plugin.NewVersion != null && plugin.NewVersion.MarkedToUpdate)
                 {
                    
                     // The pending new version is kept only if its folder exists on disk.
                     // NewVersion is cleared either way so the removed entry no longer references
                     // it.
-                    if (Directory.Exists(m.NewVersion.DirPath))
+                    if (Directory.Exists(plugin.NewVersion.DirPath))
                     {
-                        _pluginData.ManagedPlugIns.Add(m.NewVersion);
+                        _pluginData.ManagedPlugIns.Add(plugin.NewVersion);
                     }
-                    m.NewVersion = null;
+                    plugin.NewVersion = null;
 
                 }
-                _pluginData.ManagedPlugIns.Remove(m);
+                _pluginData.ManagedPlugIns.Remove(plugin);
             }
         }
 
@@ -565,7 +565,7 @@ namespace Aml.Editor.PlugInManager.ViewModels
         /// <param name="postBuildAction">Action to do after build</param>
         private void DownloadPlugIn(PluginSourceViewModel source, PluginViewModel plugin, string folder, Action<PluginViewModel> postBuildAction)
         {
-            // Doint nothing if we are already searching
+            // Doing nothing if we are already searching
             if ((PluginsSearching != null) && (PluginsSearching.IsNotCompleted || PluginsSearching.IsRunning))
                 return;
 
@@ -824,18 +824,16 @@ namespace Aml.Editor.PlugInManager.ViewModels
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    foreach (var item in e.NewItems)
+                    foreach (PluginSourceViewModel plugInSource in e.NewItems)
                     {
-                        var plugInSource = (PluginSourceViewModel) item;
                         plugInSource.UpdateSource +=
                             UpdatePluginsFromSource;
                     }
                     return;
 
                 case NotifyCollectionChangedAction.Remove:
-                    foreach (var item in e.OldItems)
+                    foreach (PluginSourceViewModel plugInSource in e.OldItems)
                     {
-                        var plugInSource = (PluginSourceViewModel)item;
                         plugInSource.UpdateSource -= UpdatePluginsFromSource;
                     }
                     return;
