@@ -284,8 +284,7 @@ namespace Aml.Engine.PLCopen.Extensions
         {
             // Format "N" gives 32 hex digits with no hyphens, so the id is "AML_" followed by 32
             // characters, 36 in all.
-            Guid g = Guid.NewGuid();
-            return "AML_" + g.ToString("N");
+            return "AML_" + Guid.NewGuid().ToString("N");
         }
 
         /// <summary>
