@@ -42,8 +42,8 @@ namespace AML.Editor.API
             {
                 // An absent key returns null, which cannot be told apart from a setting stored
                 // with a null value.
-                _settings.TryGetValue(key, out var settings);
-                return settings;
+                _settings.TryGetValue(key, out var setting);
+                return setting;
             }
         }
         /// <summary>
