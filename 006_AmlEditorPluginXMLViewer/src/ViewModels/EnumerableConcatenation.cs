@@ -57,11 +57,10 @@ namespace Aml.Editor.Plugin.XMLViewer.ViewModels
 				yield return element;
 			}
 			foreach (IEnumerable<TSource> enumerable in source) {
-				foreach (TSource element2 in enumerable) {
-					yield return element2;
+				foreach (TSource element in enumerable) {
+					yield return element;
 				}
 			}
-			yield break;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using Aml.Editor.Plugin.XMLViewer.ViewModels;
 namespace Aml.Editor.Plugin.XMLViewer.ViewModels
 {
     public static class SeparatorItem

@@ -35,7 +35,7 @@ namespace Aml.Editor.Plugin.XMLViewer.ViewModels
             base.CopyCanExecute(sender, e);
             var textEditor = e.Parameter as TextEditor;
             if(textEditor != null)
-                e.CanExecute = (!string.IsNullOrEmpty(textEditor.SelectedText) && (textEditor.SelectedText.Length > 0));
+                e.CanExecute = !string.IsNullOrEmpty(textEditor.SelectedText);
         }
 
         protected override void CopyExecuted(object sender, ExecutedRoutedEventArgs e)
