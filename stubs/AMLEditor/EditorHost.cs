@@ -1,5 +1,5 @@
-// Stand-in for the editor program (the host program, not rebuilt): the host of 005's API for
-// plug-ins, the document it has open and the answers it gives to the commands of 001's channel.
+// Stand-in for the editor program (the host program, not rebuilt): the host of the editor's API
+// for plug-ins, the document it has open and the answers it gives to the commands of the IPC channel.
 using System;
 using System.Linq;
 using System.Xml.Linq;

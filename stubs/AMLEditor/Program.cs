@@ -1,4 +1,4 @@
-// Stand-in for the editor program (the host program, not rebuilt): started by 001's channel, it
+// Stand-in for the editor program (the host program, not rebuilt): started by the IPC channel, it
 // attaches to the pipes and answers each command from the file it has open.
 using System;
 using System.Threading;

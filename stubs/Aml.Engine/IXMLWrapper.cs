@@ -1,5 +1,5 @@
 // Stand-in for the maker's engine library (AML.Engine), which may not be fetched: the XML wrapper
-// interface that 004's PLCopen wrappers extend.
+// interface that the PLCopen wrappers extend.
 using System.Xml.Linq;
 
 namespace Aml.Engine.XML
