@@ -260,9 +260,9 @@ namespace Aml.Editor.Plugin.PLCopenXMLViewer
          }
 
          // add event handlers, so that the plugin will react to the close request of the individual views.
-         foreach (var item in this)
+         foreach (PLCopenView view in this)
          {
-            ((PLCopenView)item).CloseRequest += View_CloseRequest;
+            view.CloseRequest += View_CloseRequest;
          }
       }
 
